@@ -32,8 +32,8 @@ public class Mission
     public Mission(MissionCombatType combatType, float timeOfDay, string kind)
     {
         (CombatType, Scene.TimeOfDay, IsFieldBattle, Current) = (combatType, timeOfDay, kind == "field", this);
-        if (kind == "siege") MissionLogics.Add(new SiegeMissionController());
-        if (kind == "custom") MissionLogics.Add(new CustomBattleAgentLogic());
+        if (kind == "siege") AddMissionBehaviour(new SiegeMissionController());
+        if (kind == "custom") AddMissionBehaviour(new CustomBattleAgentLogic());
     }
 
     public void AddMissionBehaviour(MissionLogic logic) => MissionLogics.Add(logic);
