@@ -4,7 +4,6 @@ using TaleWorlds.Engine;
 using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
 using static TaleWorlds.MountAndBlade.Mission;
-using static TaleWorlds.MountAndBlade.MissionWeapon;
 
 namespace Perfect_Fire_Arrows
 {
