@@ -11,7 +11,7 @@ namespace TaleWorlds.Library
 
 namespace TaleWorlds.Core
 {
-    public enum EquipmentIndex { None = -1, Weapon0, Weapon1, Weapon2, Weapon3 }
+    public enum EquipmentIndex { Weapon0, Weapon1, Weapon2 }
     public enum WeaponClass { OneHandedSword, Bow, Bolt, Crossbow }
     public class WeaponComponentData { public WeaponClass WeaponClass; }
     public class ItemObject { public WeaponComponentData PrimaryWeapon; }
