@@ -36,7 +36,7 @@ public class FireArrowTests
     [InlineData(22f, "arena", true, false)]
     public void AddsFireArrowsToNightBattlesOnly(float hour, string kind, bool combat, bool added)
     {
-        Assert.Equal(added, Open(hour, kind, combat).MissionLogics.OfType<AA>().Any());
+        Assert.Equal(added, Open(hour, kind, combat).MissionLogics.OfType<FireArrowLogic>().Any());
     }
 
     [Fact]

@@ -19,16 +19,16 @@ namespace Perfect_Fire_Arrows
             {
                 if (Mission.Current.IsFieldBattle)
                 {
-                    mission.AddMissionBehaviour(new AA());
+                    mission.AddMissionBehaviour(new FireArrowLogic());
                 }
                 else if (Mission.Current.MissionLogics.OfType<SiegeMissionController>().Any())
                 {
-                    mission.AddMissionBehaviour(new AA());
+                    mission.AddMissionBehaviour(new FireArrowLogic());
                 }
 
                 else if (Mission.Current.MissionLogics.OfType<CustomBattleAgentLogic>().Any())
                 {
-                    mission.AddMissionBehaviour(new AA());
+                    mission.AddMissionBehaviour(new FireArrowLogic());
                 }
             }
             

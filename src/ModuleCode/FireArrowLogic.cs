@@ -7,7 +7,7 @@ using static TaleWorlds.MountAndBlade.Mission;
 
 namespace Perfect_Fire_Arrows
 {
-    public class AA : MissionLogic
+    public class FireArrowLogic : MissionLogic
     {
         private MatrixFrame matrixFrame = new MatrixFrame(Mat3.Identity, new Vec3(-0.8f, -0.36f, 0.1f, -1f)).Elevate(0f);
         private List<Agent> Archer0 = new List<Agent>();
