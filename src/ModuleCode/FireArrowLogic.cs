@@ -22,8 +22,8 @@ namespace Perfect_Fire_Arrows
 
             if (agent.IsHuman)
             {
-                int num = agent.Character.DefaultFormationGroup; // 1 for Ranged 3 for Horse Archers
-                if (num == 1 || num == 3)
+                int formationGroup = agent.Character.DefaultFormationGroup; // 1 for Ranged 3 for Horse Archers
+                if (formationGroup == 1 || formationGroup == 3)
                 {
                     for (sbyte i = 0; i < 4; i++)
                     {

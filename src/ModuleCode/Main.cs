@@ -10,12 +10,12 @@ namespace Perfect_Fire_Arrows
         {
             base.OnMissionBehaviourInitialize(mission);
 
-            bool isit = Mission.Current.CombatType == Mission.MissionCombatType.Combat;
+            bool combat = Mission.Current.CombatType == Mission.MissionCombatType.Combat;
 
 
             bool night = (Mission.Current.Scene.TimeOfDay >= 20.0f || Mission.Current.Scene.TimeOfDay < 4.0f);
 
-            if (isit & night)
+            if (combat & night)
             {
                 if (Mission.Current.IsFieldBattle)
                 {
