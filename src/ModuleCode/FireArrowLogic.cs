@@ -61,7 +61,7 @@ namespace Perfect_Fire_Arrows
             if (shooterAgent.WieldedWeapon.HasAnyUsageWithWeaponClass(WeaponClass.Bow))
             {
                 ParticleSystem fireArrow = ParticleSystem.CreateParticleSystemAttachedToEntity("mod_fire_arrow_ready", entety, ref matrixFrame);
-                shooterAgent.AgentVisuals.GetSkeleton().AddComponentToBone((int)Game.Current.HumanMonster.MainHandItemBoneIndex, fireArrow);
+                shooterAgent.AgentVisuals.GetSkeleton().AddComponentToBone(Game.Current.HumanMonster.MainHandItemBoneIndex, fireArrow);
             }
             else if (shooterAgent.WieldedWeapon.HasAnyUsageWithWeaponClass(WeaponClass.Crossbow))
             {
@@ -91,7 +91,7 @@ namespace Perfect_Fire_Arrows
                         GameEntity entety = agent.AgentVisuals.GetEntity();
 
                         ParticleSystem fireArrow = ParticleSystem.CreateParticleSystemAttachedToEntity("mod_fire_arrow_ready", entety, ref matrixFrame);
-                        agent.AgentVisuals.GetSkeleton().AddComponentToBone((int)Game.Current.HumanMonster.MainHandItemBoneIndex, fireArrow);
+                        agent.AgentVisuals.GetSkeleton().AddComponentToBone(Game.Current.HumanMonster.MainHandItemBoneIndex, fireArrow);
                         this.Archer1.Add(agent);
 
 
